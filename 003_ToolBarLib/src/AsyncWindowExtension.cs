@@ -1,0 +1,24 @@
+using System;
+using System.Windows;
+
+namespace ToolBarLib
+{
+    public static class AsyncWindowExtension
+    {
+        public static System.Threading.Tasks.Task<System.Nullable<bool>> ShowDialogAsync(this System.Windows.Window self)
+        {
+            if (self == null)
+            {
+                throw new System.ArgumentNullException("self");
+            }
+            var completion = new System.Threading.Tasks.TaskCompletionSource<System.Nullable<bool>>();
+            // BeginInvoke queues ShowDialog, so the task is returned before the modal loop starts
+            // and completes with the dialog's result when it closes.
+            self.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                completion.SetResult(self.ShowDialog());
+            }));
+            return completion.Task;
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Shapes;
+using ToolBarLib.utils;
+
+namespace ToolBarLib
+{
+    public partial class frmProgressBar : Window
+    {
+        string _filePath = string.Empty;
+        public frmProgressBar(string filePath)
+        {
+            InitializeComponent();
+            _filePath = filePath;
+        }
+
+        public void ShowView()
+        {
+            // The upload is started first because ShowDialog blocks until the completion handler
+            // closes the window.
+            UploadData();
+            ShowDialog();           
+        }
+
+        private void UploadData()
+        {
+            StorageFile storageFile = new StorageFile { Name = System.IO.Path.GetFileName(_filePath), OpenReadStrem = File.OpenRead(_filePath) };
+            WebClient myWebClient = new WebClient();
+
+            // baseUrl is joined to the path with no separator, so it must end with a slash.
+            myWebClient.UploadFileAsync(new Uri(System.Configuration.ConfigurationManager.AppSettings["baseUrl"] + "api/Annotate/UploadFile?filename=" + storageFile.Name), _filePath);
+            myWebClient.UploadProgressChanged += new UploadProgressChangedEventHandler(WebClient_UploadProgressChanged);
+            myWebClient.UploadFileCompleted += new UploadFileCompletedEventHandler(WebClient_UploadFileCompleted);
+        }        
+
+        private void WebClient_UploadFileCompleted(object sender, UploadFileCompletedEventArgs e)
+        {
+            // The window closes on success, error or cancellation alike, and e.Error is not read.
+            this.Dispatcher.Invoke(() => Close());
+        }
+
+        void WebClient_UploadProgressChanged(Object sender, UploadProgressChangedEventArgs e)
+        {
+            // ProgressPercentage runs from 0 to 100, matching the bar's Minimum and Maximum.
+            this.Dispatcher.Invoke(() => pg1.Value = e.ProgressPercentage);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace UpdateLib.Updater
+{
+    public class AppVersion
+    {
+        public string error;
+        public string version;
+    }
+}
