@@ -14,7 +14,7 @@ namespace DrawingLib
         [DllImport("Shcore.dll")]
         private static extern IntPtr GetDpiForMonitor([In] IntPtr hmonitor, [In] DpiType dpiType, out uint dpiX, out uint dpiY);
 
-        public static WinForms.Screen GetScreenAt(Point p)
+        public static WinForms.Screen GetScreenAt(this Point p)
         {
             // The WPF coordinates are truncated toward zero, so 10.9 becomes 10 and -0.5 becomes
             // 0.

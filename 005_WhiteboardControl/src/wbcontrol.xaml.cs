@@ -340,7 +340,7 @@ namespace WhiteboardControl
             switch (name)
             {
                 case "arrow":
-                    CurrentSettings.Shape = ShapeType.ArrowLine;
+                    CurrentSettings.Shape = ShapeType.Arrow;
                     break;
                 case "line":
                     CurrentSettings.Shape =  ShapeType.Line;
@@ -618,6 +618,7 @@ namespace WhiteboardControl
 
         private void WbToolBar_OnOnToolSelected(string tool)
         {
+            if (tool != "clear") DrawingManager.SetEraserOff();
             switch (tool)
             {
                 case "pen":

@@ -19,7 +19,7 @@ namespace UpdateLib.Updater
 
         public static bool Finalize;
         internal const string ProgName = "Fendelix Annotate";
-        internal const string DOWNLOADURL = "https://updates.example/download/annotate";
+        internal static string DOWNLOADURL => Settings.Default.DownloadUrl;
         public static bool CanUpdate(string version)
         {
             return IsNewer(version) && !IsIgnoredVersion(version);
@@ -124,6 +124,7 @@ namespace UpdateLib.Updater
 
         public static void EnsureCleanDownloadFolder()
         {
+            Directory.CreateDirectory(Path.Combine(UpdateFolderPath, ProgName));
             foreach (var file in Directory.EnumerateFiles(Path.Combine(UpdateFolderPath, ProgName)))
             {
                 try
@@ -155,7 +156,7 @@ namespace UpdateLib.Updater
             try
             {
                 WebClient httpClient = new WebClient();
-                return JsonConvert.DeserializeObject<AppVersion>(httpClient.DownloadString("https://updates.example/version/annotate")).version;
+                return JsonConvert.DeserializeObject<AppVersion>(httpClient.DownloadString(Settings.Default.VersionUrl)).version;
             }
             catch (WebException e)
             {
