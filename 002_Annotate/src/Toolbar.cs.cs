@@ -696,7 +696,7 @@ namespace Annotate
          WbDeselectAll();
          ClosePopup();
          _buttonClicked = true;
-         // Tags "0" to "3" map to the ShapeType members with those numeric values.
+         // Tags "1" to "4" map to the ShapeType members with those numeric values (Line to Ellipse).
          CurrentSettings.Shape = (ShapeType) GetTagNumber(sender);
          mainWindow.UpdateShapeSettings();
       }

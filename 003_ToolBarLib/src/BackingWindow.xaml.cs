@@ -16,7 +16,7 @@ using WindowsInput.Native;
 using Application = Microsoft.Office.Interop.PowerPoint.Application;
 using Timer = SlidePlusCore.Utility.Timer;
 using Window = System.Windows.Window;
-using static SlidePlusCore.LG;
+using static SlidePlusCore.Utility.LG;
 
 namespace ToolBarLib
 {
@@ -40,6 +40,7 @@ namespace ToolBarLib
         private double _dy;
 
         Application _app;
+        readonly SlidePlusService _slidePlusService;
         readonly Presentation _activePresentation;
         readonly SlideShowView _slideShowView;
         float _slideWidth;

@@ -100,7 +100,7 @@ namespace ToolBarLib
 
         private NativeWindowListener deviceListener;
 
-        private readonly Dictionary<ToolType, ButtonItem> buttonItems = new Dictionary<ToolType, ButtonItem>();
+        private readonly Dictionary<ToolType, ToolButton.ToolButton> buttonItems = new Dictionary<ToolType, ToolButton.ToolButton>();
 
        
         private System.Windows.Media.Color backgroundColor;
@@ -646,6 +646,8 @@ namespace ToolBarLib
                 button.ToolSelected += new ToolSelectedEventHandler(OnToolSelected);
                 button.MouseLeave += new System.Windows.Input.MouseEventHandler(Bi_MouseLeave);
                 button.StylusLeave += new StylusEventHandler(Bi_StylusLeave);
+                button.AfterPointerUp += Bi_AfterPointerUp;
+                buttonItems[button.Tool] = button;
 
                 // Pressed-only tools fire on press; all others fire on release.
                 button.ExecuteWhen = (PressedOnlyTools.Contains(button.Tool)) ? ExecuteWhenType.OnPress : ExecuteWhenType.OnRelease;

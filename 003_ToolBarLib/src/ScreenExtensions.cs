@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using DrawingLib;
 
 namespace ToolBarLib {
 	public static class ScreenExtensions {

@@ -8,6 +8,7 @@ using Image = System.Drawing.Image;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.IO;
+using ToolBar = ToolBarLib.CameraToolbar;
 
 namespace ToolBarLib
 {
@@ -102,7 +103,7 @@ namespace ToolBarLib
             // frozen BitmapSources.
             normalImage.Dispose();
             activatedImage.Dispose();
-            newButton.ExecuteWhen = ExecuteWhenType.ExecuteOnPress;
+            newButton.ExecuteWhen = ExecuteWhenType.OnPress;
             return newButton;
         }
 

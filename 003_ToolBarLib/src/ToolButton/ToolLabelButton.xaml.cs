@@ -15,6 +15,7 @@ using System.Runtime.CompilerServices;
 using System.Resources;
 using ToolBarLib;
 using ToolBarLib.Annotations;
+using ButtonLocation = ToolBarLib.ToolButton.ToolButton.ButtonLocation;
 
 namespace ToolBarLib.ToolButton
 {
