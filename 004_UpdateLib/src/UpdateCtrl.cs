@@ -38,7 +38,7 @@ namespace UpdateLib
         private static void UpdateUpdater()
         {
             var updaterPath = Path.Combine(UpdateUtils.UpdateFolderPath, UpdateUtils.ProgName, "FinalizerG.exe");
-            if (!File.Exists("FinalizerG.exe"))
+            if (!File.Exists(updaterPath))
             {
                 return; 
             }

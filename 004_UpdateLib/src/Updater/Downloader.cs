@@ -21,6 +21,7 @@ namespace UpdateLib.Updater
 
         private void WebClient_DownloadFileCompletedCopyUpdater(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled) return;
             try
             {
                 string installPath = UpdateUtils.GetInstallPath();

@@ -34,6 +34,15 @@ namespace UpdateLib.Updater
 
         private void WebClient_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)
+            {
+                GridDownload.Visibility = Visibility.Hidden;
+                GridVersionCheck.Visibility = Visibility.Visible;
+                StackPanelUpdateButtons.Visibility = Visibility.Hidden;
+                CurrentVersion.Text = "Cannot connect to the update server.";
+                StackPanelOk.Visibility = Visibility.Visible;
+                return;
+            }
             var info = new ProcessStartInfo(Path.Combine(UpdateUtils.UpdateFolderPath, "AnnotateSetup.msi")) { UseShellExecute = true };
             var p = new Process { StartInfo = info };
             p.Start();
@@ -106,9 +115,10 @@ namespace UpdateLib.Updater
 
         private string GetCurrentVersion()
         {
-
-            return UpdateUtils.GetCurrentVersion();
-
+            // UpdateUtils gives "0.0" when the server cannot be reached.
+            var version = UpdateUtils.GetCurrentVersion();
+            if (version == "0.0") throw new WebException("Cannot connect to the update server.");
+            return version;
         }
 
         private void ButtonUpdate_OnClick(object sender, RoutedEventArgs e)
