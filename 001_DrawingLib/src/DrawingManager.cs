@@ -159,6 +159,7 @@ namespace DrawingLib
             // The snapshot is taken before anything changes, so that an undo record made later
             // holds the canvas as it was before this touch.
             SaveCurrentStrokes();
+            SetIsPalmEraserEnabled(e);
             if (_isPalmEraserEnabled)
             {
                 SetEraserOn(CurrentSettings.EraserType);
@@ -291,6 +292,7 @@ namespace DrawingLib
             _eraserIsOn = false;
             _inkCanvas.UseCustomCursor = false;
             _inkCanvas.Cursor = Cursors.None;
+            CurrentDrawingTool = PreviousDrawingTool;
 
             if (PreviousDrawingTool == DrawingTool.Shape)
             {

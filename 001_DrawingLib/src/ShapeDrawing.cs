@@ -67,8 +67,7 @@ namespace DrawingLib
         }
 
         /// <summary>
-        /// MouseLeave stays attached after this, so leaving the canvas still calls CompleteDrawing;
-        /// that does nothing once no preview exists.
+        /// Detaches every handler that Enable attached, so enabling again does not add a second copy.
         /// </summary>
         public void Disable()
         {
@@ -78,6 +77,7 @@ namespace DrawingLib
             _inkCanvas.MouseMove -= InkCanvas_MouseMove;
             _inkCanvas.MouseUp -= InkCanvas_MouseUp;
 
+            _inkCanvas.MouseLeave -= _inkCanvas_MouseLeave;
             _inkCanvas.TouchUp -= _inkCanvas_TouchUp;
             _inkCanvas.StylusUp -= _inkCanvas_StylusUp;
 
@@ -563,6 +563,7 @@ namespace DrawingLib
             {
                 StylusPoint p = sCollection[i];
                 p.PressureFactor = 1;
+                sCollection[i] = p;
             }
 
             return sCollection;
