@@ -55,8 +55,9 @@ namespace Annotate
 
         public static BitmapSource GetBitmapSourceByName(string name,bool isPng=false)
         {
-            Bitmap source = GetImageByName(name);
-            return ToBitmapSource(source.ResizeProportional(108, 108, false),isPng);
+            using (Bitmap source = GetImageByName(name))
+            using (Bitmap resized = source.ResizeProportional(108, 108, false))
+                return ToBitmapSource(resized,isPng);
         }
     }
 }

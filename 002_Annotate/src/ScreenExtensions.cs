@@ -21,9 +21,9 @@ namespace Annotate
 
             uint dpiX=0, dpiY=0;
             GetDpi(screen, DpiType.Effective, out dpiX, out dpiY);
-             // Only the width is scaled, by dpiX/100: at dpiX 120 a width of 1600 becomes 1920.
+             // Only the width is scaled, by dpiX/96: at dpiX 120 a width of 1600 becomes 2000.
              // Height stays as it is.
-             bounds.Width = (int)(bounds.Width* ((float)dpiX/100f));
+             bounds.Width = (int)(bounds.Width* ((float)dpiX/96f));
             return bounds;
         }
 

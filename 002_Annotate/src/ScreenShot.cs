@@ -26,7 +26,7 @@ namespace Annotate
         {
             var myPicturesPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
             var now = DateTime.Now;
-            string time = now.ToString("yyyyMMddhhmmss");
+            string time = now.ToString("yyyyMMddHHmmss");
             return Path.Combine(myPicturesPath, _prefix + " " + time + ".png");
         }
 
@@ -34,7 +34,7 @@ namespace Annotate
         {
             var myPicturesPath = Path.GetTempPath();
             var now = DateTime.Now;
-            string time = now.ToString("yyyyMMddhhmmss");
+            string time = now.ToString("yyyyMMddHHmmss");
             return Path.Combine(myPicturesPath, _prefix + " " + time + ".png");
         }
 

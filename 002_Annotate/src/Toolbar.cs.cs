@@ -291,7 +291,9 @@ namespace Annotate
 
             // The screenshot is uploaded as a PDF built from the saved PNG, not as the image
             // itself.
-            var pdfFile = PdfUploader.ImageToPdf(path, System.Drawing.Image.FromFile(path));
+            string pdfFile;
+            using (var image = System.Drawing.Image.FromFile(path))
+               pdfFile = PdfUploader.ImageToPdf(path, image);
             var f = PdfUploader.UploadFile(pdfFile, this);
 
             // Anything but "ok" counts as a failed upload. f.url is then appended to the fixed
