@@ -25,7 +25,7 @@ namespace WhiteboardControl
 
         /// <summary>
         /// Widens the stroke box so that the crop is at least minsize on each side where possible,
-        /// with at least margin around it, clamped to the canvas. Example: strokes 200 wide give
+        /// with at least margin around it, clamped to the rendered canvas. Example: strokes 200 wide give
         /// (850-200)/2 = 325 on each side. A narrow but tall drawing also pads its height, because
         /// widedifferent feeds heightdifferent.
         /// </summary>
@@ -41,10 +41,10 @@ namespace WhiteboardControl
             r.Y -= ymargin;
             if (r.Y < 0) r.Y = 0;
             r.Width += xmargin * 2;
-            if (r.X + r.Width > (int)_canvas.Width)
-                r.Width = (int)_canvas.Width - r.X;
+            if (r.X + r.Width > (int)_canvas.RenderSize.Width)
+                r.Width = (int)_canvas.RenderSize.Width - r.X;
             r.Height += ymargin * 2;
-            if (r.Y + r.Height > (int)_canvas.Height) r.Height = (int)_canvas.Height - r.Y;
+            if (r.Y + r.Height > (int)_canvas.RenderSize.Height) r.Height = (int)_canvas.RenderSize.Height - r.Y;
 
             return r;
         }
