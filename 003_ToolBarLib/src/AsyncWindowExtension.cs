@@ -16,7 +16,14 @@ namespace ToolBarLib
             // and completes with the dialog's result when it closes.
             self.Dispatcher.BeginInvoke(new Action(() =>
             {
-                completion.SetResult(self.ShowDialog());
+                try
+                {
+                    completion.SetResult(self.ShowDialog());
+                }
+                catch (Exception e)
+                {
+                    completion.SetException(e);
+                }
             }));
             return completion.Task;
         }

@@ -179,6 +179,7 @@ namespace ToolBarLib
 
         private User32.UserInputDevice LastInputDevice;
         private readonly DispatcherTimer timerVisibility;
+        private bool _closed;
         /// <summary>
         /// Stack of zoom rectangles in the order applied; the last entry is the current zoom.
         /// </summary>
@@ -450,7 +451,10 @@ namespace ToolBarLib
 
                 ReleaseAndFocus();
 
-                timerVisibility.Start();
+                if (!_closed)
+                {
+                    timerVisibility.Start();
+                }
         }
 
         private void Bi_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
@@ -484,7 +488,7 @@ namespace ToolBarLib
         private void ZoomIn()
         {
            
-            if (currentZoomIndex < ZoomValues.Count)
+            if (currentZoomIndex < ZoomValues.Count - 1)
             {
                 var zoomIndex = currentZoomIndex + 1;
                 var size = ZoomValues[zoomIndex];
@@ -595,9 +599,8 @@ namespace ToolBarLib
             Width = exitButton.Width * StackPanelButtons.Children.Count;
 
 
-            // Uses Bounds.Bottom, an absolute coordinate, not Height; on a 1080-high screen at the
-            // origin the margin is 32 px.
-            var margin = (scrn.Bounds.Bottom * 3) / 100;
+            // 3% of the screen height: a 1080-high screen gives a margin of 32 px.
+            var margin = (scrn.Bounds.Height * 3) / 100;
             // The parent's Top and Height are already WPF units, so only the pixel terms are
             // scaled: 32 + 64 = 96 px over 1.5 puts the toolbar 64 units above the parent's bottom
             // edge.
@@ -817,6 +820,7 @@ namespace ToolBarLib
 
         private void Window_Closed(object sender, EventArgs e)
         {
+            _closed = true;
         }
     }
     

@@ -76,7 +76,7 @@ namespace ToolBarLib
             Content = stackPanel;
             Height = ButtonSize / dy;
             Width = ButtonSize / dx;
-            Top = screen.Bounds.Top ;
+            Top = screen.Bounds.Top / dy;
             Left = (screen.Bounds.Right - ButtonSize) / dx;
             Topmost = true;
         }

@@ -17,29 +17,33 @@ namespace ToolBarLib
             _filePath = filePath;
         }
 
-        public void ShowView()
+        /// <summary>
+        /// True when the upload succeeded; false when it failed or was cancelled.
+        /// </summary>
+        public bool? ShowView()
         {
             // The upload is started first because ShowDialog blocks until the completion handler
             // closes the window.
             UploadData();
-            ShowDialog();           
+            return ShowDialog();
         }
 
         private void UploadData()
         {
             StorageFile storageFile = new StorageFile { Name = System.IO.Path.GetFileName(_filePath), OpenReadStrem = File.OpenRead(_filePath) };
+            storageFile.OpenReadStrem.Dispose();
             WebClient myWebClient = new WebClient();
 
             // baseUrl is joined to the path with no separator, so it must end with a slash.
-            myWebClient.UploadFileAsync(new Uri(System.Configuration.ConfigurationManager.AppSettings["baseUrl"] + "api/Annotate/UploadFile?filename=" + storageFile.Name), _filePath);
+            myWebClient.UploadFileAsync(new Uri(System.Configuration.ConfigurationManager.AppSettings["baseUrl"] + "api/Annotate/UploadFile?filename=" + Uri.EscapeDataString(storageFile.Name)), _filePath);
             myWebClient.UploadProgressChanged += new UploadProgressChangedEventHandler(WebClient_UploadProgressChanged);
             myWebClient.UploadFileCompleted += new UploadFileCompletedEventHandler(WebClient_UploadFileCompleted);
         }        
 
         private void WebClient_UploadFileCompleted(object sender, UploadFileCompletedEventArgs e)
         {
-            // The window closes on success, error or cancellation alike, and e.Error is not read.
-            this.Dispatcher.Invoke(() => Close());
+            // Setting the dialog result closes the window and tells ShowView how the upload ended.
+            this.Dispatcher.Invoke(() => DialogResult = e.Error == null && !e.Cancelled);
         }
 
         void WebClient_UploadProgressChanged(Object sender, UploadProgressChangedEventArgs e)

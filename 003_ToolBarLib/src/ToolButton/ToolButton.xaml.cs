@@ -90,11 +90,10 @@ namespace ToolBarLib.ToolButton
                 ImageIcon.Opacity = isDisabled ? 0.3 : 1.0;
                 InvalidateVisual();
 
-                // Re-enabling clears the on state without redrawing. The background catches up on
-                // the next mouse leave or UpdateDisplay.
+                // Re-enabling clears the on state and redraws the background.
                 if (!isDisabled)
                 {
-                    _isOn = false;
+                    IsOn = false;
                 }
             }
         }
@@ -124,7 +123,8 @@ namespace ToolBarLib.ToolButton
 
         private void SetImage()
         {
-            ImageIcon.Source = ToBitmapSource(GetImageByName(OnImage));
+            using (var image = GetImageByName(OnImage))
+                ImageIcon.Source = ToBitmapSource(image);
         }
 
         public void ChangeImage(string name)

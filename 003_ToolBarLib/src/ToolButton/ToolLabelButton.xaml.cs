@@ -104,9 +104,8 @@ namespace ToolBarLib.ToolButton
                 this.InvalidateVisual();
                 if (!isDisabled)
                 {
-                    // Re-enabling clears the field directly. The background keeps its current
-                    // brush until SetBackground next runs.
-                    _isOn = false;
+                    // Re-enabling clears the on state and repaints the background.
+                    IsOn = false;
                 }
 
             }
@@ -115,7 +114,8 @@ namespace ToolBarLib.ToolButton
        
         private void SetImage()
         {
-            this.ImageIcon.Source = ToBitmapSource(GetImageByName(IconImage));
+            using (var image = GetImageByName(IconImage))
+                this.ImageIcon.Source = ToBitmapSource(image);
             this.TextBlockMenuText.Text = ButtonLabel;
         }
     

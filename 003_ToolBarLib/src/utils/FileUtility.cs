@@ -14,7 +14,7 @@ namespace ToolBarLib.utils
         /// </summary>
         public static async Task<bool> DeleteFile(string fileName)
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
 
             var jsonObject = new Dictionary<string, string>
             {
