@@ -26,7 +26,7 @@ namespace DrawingLib
         public UndoManager _undoManager = new UndoManager();
         private readonly Ellipse _eraser = new Ellipse();
         private readonly Pen blackPen = new Pen(Brushes.Black, 1);
-        private readonly SolidColorBrush brsh = new SolidColorBrush(Colors.White) { Opacity = 0.5 };
+        private readonly SolidColorBrush cursorFill = new SolidColorBrush(Colors.White) { Opacity = 0.5 };
         private readonly Stopwatch sw = new Stopwatch();
         private readonly Queue<TimePoint> timePoints = new Queue<TimePoint>();
         private double _currentDpiX;
@@ -687,12 +687,10 @@ namespace DrawingLib
 
             long distHoriz = (long)(head.point.X - tail.point.X);
             long distVer = (long)(head.point.Y - tail.point.Y);
-            long summaa = (distHoriz * distHoriz) + (distVer * distVer);
+            long distanceSquared = (distHoriz * distHoriz) + (distVer * distVer);
             long time = head.time - tail.time;
 
-            double speed = Math.Sqrt(summaa) / time;
-            double speedx = (double)distHoriz / (double)time;
-            double speedy = (double)distVer / (double)time;
+            double speed = Math.Sqrt(distanceSquared) / time;
 
             if (double.IsNaN(speed) || double.IsInfinity(speed))
             {
@@ -723,7 +721,7 @@ namespace DrawingLib
             {
                 var pt = new Point(pointWidth / 2, pointHeight / 2);
 
-                context.DrawEllipse(brsh, blackPen, pt, pt.X, pt.Y);
+                context.DrawEllipse(cursorFill, blackPen, pt, pt.X, pt.Y);
                 context.Close();
             }
 

@@ -273,14 +273,14 @@ namespace DrawingLib
             startY = y0,
             stopX = x1,
             stopY = y1,
-            tirHeight = h,
-            tirWidth = w;
+            triHeight = h,
+            triWidth = w;
 
             var len = Sqrt(Pow(startX - stopX, 2) + Pow(startY - stopY, 2));
-            var X2 = stopX + tirWidth / 2 * (stopY - startY) / len;
-            var Y2 = stopY + tirWidth / 2 * (startX - stopX) / len;
-            var X3 = stopX - tirWidth / 2 * (stopY - startY) / len;
-            var Y3 = stopY - tirWidth / 2 * (startX - stopX) / len;
+            var X2 = stopX + triWidth / 2 * (stopY - startY) / len;
+            var Y2 = stopY + triWidth / 2 * (startX - stopX) / len;
+            var X3 = stopX - triWidth / 2 * (stopY - startY) / len;
+            var Y3 = stopY - triWidth / 2 * (startX - stopX) / len;
 
             double dx;
             double dy;
@@ -290,14 +290,14 @@ namespace DrawingLib
             {
 
                 dx = 0.0;
-                dy = tirHeight;
+                dy = triHeight;
                 if (stopY < startY)
                 {
-                    dy = -tirHeight;
+                    dy = -triHeight;
                 }
                 else
                 {
-                    dy = tirHeight;
+                    dy = triHeight;
                 }
 
             }
@@ -307,10 +307,10 @@ namespace DrawingLib
                 // drawn to the left.
                 if (stopX < startX)
                 {
-                    tirHeight = -tirHeight;
+                    triHeight = -triHeight;
                 }
                 double a = (stopY - startY) / (stopX - startX);
-                dx = tirHeight / Sqrt(1 + Pow(a, 2));
+                dx = triHeight / Sqrt(1 + Pow(a, 2));
                 dy = dx * a;
             }
 
