@@ -139,11 +139,11 @@ namespace Annotate
          Application.Current.Shutdown();
       }
 
-      public void SwapWhiteBardVisibility(bool show)
+      public void SwapWhiteBoardVisibility(bool show)
       {
          if (show)
          {
-            ShowWhiteBard();
+            ShowWhiteBoard();
          }
          else
          {
@@ -151,7 +151,7 @@ namespace Annotate
          }
       }
 
-      public void ShowWhiteBard()
+      public void ShowWhiteBoard()
       {
          _isShowingWhiteboard = true;
          PlaceWhiteboard();

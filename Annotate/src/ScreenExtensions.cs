@@ -23,7 +23,7 @@ namespace Annotate
             GetDpi(screen, DpiType.Effective, out dpiX, out dpiY);
              // Only the width is scaled, by dpiX/96: at dpiX 120 a width of 1600 becomes 2000.
              // Height stays as it is.
-             bounds.Width = (int)(bounds.Width* ((float)dpiX/96f));
+             bounds.Width = (int)(bounds.Width * (dpiX / 96f));
             return bounds;
         }
 

@@ -24,18 +24,18 @@ namespace Annotate
         /// </summary>
         public static string MakePath()
         {
-            var myPicturesPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+            var desktopPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
             var now = DateTime.Now;
             string time = now.ToString("yyyyMMddHHmmss");
-            return Path.Combine(myPicturesPath, _prefix + " " + time + ".png");
+            return Path.Combine(desktopPath, _prefix + " " + time + ".png");
         }
 
         public static string MakeQRPath()
         {
-            var myPicturesPath = Path.GetTempPath();
+            var tempPath = Path.GetTempPath();
             var now = DateTime.Now;
             string time = now.ToString("yyyyMMddHHmmss");
-            return Path.Combine(myPicturesPath, _prefix + " " + time + ".png");
+            return Path.Combine(tempPath, _prefix + " " + time + ".png");
         }
 
        public static bool ScreenShotOfAllMonitors(string path)

@@ -102,8 +102,6 @@ namespace Annotate
       {
          mainWindow = Owner as MainWindow;
 
-         SolidColorBrush scb = (SolidColorBrush) new BrushConverter().ConvertFrom("#00B0F0");
-
          // These are start-up defaults: a red pen of size 2, red arrow shapes, and input passing
          // through to the desktop.
          CurrentSettings.PenColor = Colors.Red;
@@ -553,7 +551,7 @@ namespace Annotate
             if (_redisplayWhiteboard)
             {
                _isShowingWhiteboard = true;
-               mainWindow.ShowWhiteBard();
+               mainWindow.ShowWhiteBoard();
                PieMenuMain.ShowAsSelectedMenuItem("PieMenuItemWhiteBoard");
             }
 
@@ -805,7 +803,7 @@ namespace Annotate
 
          _isShowingWhiteboard = !_isShowingWhiteboard;
 
-         mainWindow.SwapWhiteBardVisibility(_isShowingWhiteboard);
+         mainWindow.SwapWhiteBoardVisibility(_isShowingWhiteboard);
 
          if (!_isShowingWhiteboard)
          {
