@@ -51,7 +51,7 @@ namespace ToolBarLib
         bool _activityButtonWasVisible;
         bool _includeActivityButton;
         DispatcherTimer _dt;
-        IntPtr _slideshowWindowHandel;
+        IntPtr _slideshowWindowHandle;
         private SlideShowWindow _slideshowWindow;
 
 
@@ -68,7 +68,7 @@ namespace ToolBarLib
             SizeToContent = SizeToContent.Manual;
             WindowStartupLocation = WindowStartupLocation.Manual;
             _slideshowWindow = slideshowWindow;
-            _slideshowWindowHandel = (IntPtr)slideshowWindow.HWND;
+            _slideshowWindowHandle = (IntPtr)slideshowWindow.HWND;
 
             _dt = new DispatcherTimer(TimeSpan.FromMilliseconds(250),DispatcherPriority.Background, delegate { }, Dispatcher);
         }
@@ -105,7 +105,7 @@ namespace ToolBarLib
             this.ReleaseAllTouchCaptures();
             this.ReleaseStylusCapture();
             
-            User32.SetFocus(_slideshowWindowHandel);
+            User32.SetFocus(_slideshowWindowHandle);
             LG.Log("Set focus to slideshow");
         }
 
@@ -114,12 +114,12 @@ namespace ToolBarLib
 
             var scrn = System.Windows.Forms.Screen.FromHandle((IntPtr)_slidePlusService.Application.ActivePresentation.SlideShowWindow.HWND);
             var scrnRatio = (double)scrn.Bounds.Width / scrn.Bounds.Height;
-            float ss1Ratio = _slideShowView.Slide.Master.Width / _slideShowView.Slide.Master.Height;
+            float slideRatio = _slideShowView.Slide.Master.Width / _slideShowView.Slide.Master.Height;
             float ratio = 0;
             // A screen wider than the slide limits the slide by height, otherwise by width. For
             // example, a 1920x1080 screen (1.78) with a 720x540 master (1.33) gives ratio 1080/540
             // = 2, so the slide is 1440x1080.
-            if (scrnRatio >= ss1Ratio)
+            if (scrnRatio >= slideRatio)
             {
                 ratio = scrn.Bounds.Height / _slideShowView.Slide.Master.Height;
             }
@@ -136,7 +136,7 @@ namespace ToolBarLib
             // 1080)/2 = 5.
             var right = scrn.Bounds.Left+ scrn.Bounds.Width-40-(scrn.Bounds.Width-_slideWidth)/2F;
 
-            int top = ((System.Windows.Forms.Screen)scrn).Bounds.Top + 5 + (((System.Windows.Forms.Screen)scrn).Bounds.Height - (int)_slideHeight) / 2;
+            int top = scrn.Bounds.Top + 5 + (scrn.Bounds.Height - (int)_slideHeight) / 2;
 
             _slideTop = top;
             _slideLeft = right;

@@ -143,7 +143,7 @@ namespace ToolBarLib
         private int _currentZoomIndex;
 
         /// <summary>
-        /// Guarded by mylock so reads and writes of the index never interleave.
+        /// Guarded by zoomIndexLock so reads and writes of the index never interleave.
         /// </summary>
         public int currentZoomIndex
         {
@@ -151,7 +151,7 @@ namespace ToolBarLib
             {
                 var result = 0;
 
-                lock (mylock)
+                lock (zoomIndexLock)
                 {
                     result = _currentZoomIndex;
                 }
@@ -160,7 +160,7 @@ namespace ToolBarLib
             }
             set
             {
-                lock (mylock)
+                lock (zoomIndexLock)
                 {
                     _currentZoomIndex = value;
                 }
@@ -184,7 +184,7 @@ namespace ToolBarLib
         /// Stack of zoom rectangles in the order applied; the last entry is the current zoom.
         /// </summary>
         public IList<CameraRectangle> ZoomRects = new List<CameraRectangle>();
-        private object mylock = new object();
+        private object zoomIndexLock = new object();
 
         public CameraToolbar(FormCameraControlTool parentWindow)
         {
@@ -619,8 +619,8 @@ namespace ToolBarLib
             {
                 // FromVisual yields null when the window has no presentation source yet; the
                 // exception is caught and scaling falls back to 1.
-                var tmp = PresentationSource.FromVisual(this);
-                var m = tmp.CompositionTarget.TransformToDevice;
+                var source = PresentationSource.FromVisual(this);
+                var m = source.CompositionTarget.TransformToDevice;
 
                 dx = m.M11;
                 dy = m.M22;

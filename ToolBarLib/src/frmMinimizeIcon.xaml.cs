@@ -84,13 +84,13 @@ namespace ToolBarLib
         private ButtonItem CreateToolButton(ToolType tool, double dx, double dy)
         {
             LG.Log("Creating toolbutton " + tool.ToString());
-            var name1ON = String.Format("{0}_on", tool.ToString());
-            var name1Off= String.Format("{0}_off", tool.ToString());
+            var onImageName = String.Format("{0}_on", tool.ToString());
+            var offImageName = String.Format("{0}_off", tool.ToString());
 
             // The bitmaps are made 1.5 times as wide as they are high, for example 129 × 86 for an
             // 86-pixel button.
-            Image normalImage = ImageExt.Resize(ToolBar.GetImageByName(name1ON), (int)(ButtonSize * 1.5), ButtonSize, false);
-            Image activatedImage = ImageExt.Resize(ToolBar.GetImageByName(name1Off), (int)(ButtonSize * 1.5), ButtonSize, false);
+            Image normalImage = ImageExt.Resize(ToolBar.GetImageByName(onImageName), (int)(ButtonSize * 1.5), ButtonSize, false);
+            Image activatedImage = ImageExt.Resize(ToolBar.GetImageByName(offImageName), (int)(ButtonSize * 1.5), ButtonSize, false);
             var buttonimage = ToBitmapSource(normalImage);
             var activatedimage = ToBitmapSource(activatedImage);
             var newButton = new ButtonItem(buttonimage, activatedimage, tool) { Width = ButtonSize / dx, Height = ButtonSize / dy };
@@ -183,13 +183,13 @@ namespace ToolBarLib
             var windows = WindowFinder.GetOpenWindowsFromPID((int)PID);
 
             bool focused = false;
-            foreach (var word in windows)
+            foreach (var window in windows)
             {
                 // This matches only a window titled exactly "Microsoft PowerPoint" in the
                 // slideshow's process. If none matches, focus goes to the slideshow window itself.
-                if (word.Value == "Microsoft PowerPoint")
+                if (window.Value == "Microsoft PowerPoint")
                 {
-                    User32.SetForegroundWindow(word.Key);
+                    User32.SetForegroundWindow(window.Key);
                     focused = true;
                     break;
                 }

@@ -30,8 +30,8 @@ namespace ToolBarLib
 
         private void UploadData()
         {
-            StorageFile storageFile = new StorageFile { Name = System.IO.Path.GetFileName(_filePath), OpenReadStrem = File.OpenRead(_filePath) };
-            storageFile.OpenReadStrem.Dispose();
+            StorageFile storageFile = new StorageFile { Name = System.IO.Path.GetFileName(_filePath), OpenReadStream = File.OpenRead(_filePath) };
+            storageFile.OpenReadStream.Dispose();
             WebClient myWebClient = new WebClient();
 
             // baseUrl is joined to the path with no separator, so it must end with a slash.

@@ -16,12 +16,12 @@ namespace ToolBarLib.utils
         {
             using var httpClient = new HttpClient();
 
-            var jsonObject = new Dictionary<string, string>
+            var formFields = new Dictionary<string, string>
             {
                 {"filename", fileName}
             };
 
-            var content = new FormUrlEncodedContent(jsonObject);
+            var content = new FormUrlEncodedContent(formFields);
 
             try
             {
