@@ -59,8 +59,8 @@ namespace UpdateLib
             try            {
                 UpdateUpdater();
                 if (!IsNewVersionAvailable()) return;
-                var dInst = new Downloader();
-                dInst.StartDownload();
+                var downloader = new Downloader();
+                downloader.StartDownload();
             }
             catch (Exception e)
             {

@@ -28,7 +28,7 @@ namespace UpdateLib.Updater
                 CopyUpdater.Update(_msiPath, installPath);
                 UpdateUtils.Finalize = true;
             }
-            catch (Exception eeeee)
+            catch (Exception)
             {
                 // ignored
             }

@@ -107,17 +107,17 @@ namespace UpdateLib.Updater
 
         public static void MakeUpdateFolder()
         {
-            var canUpdate = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Annotate");
-            if (!Directory.Exists(canUpdate))
+            var annotateFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Annotate");
+            if (!Directory.Exists(annotateFolder))
             {
-                Directory.CreateDirectory(canUpdate);
+                Directory.CreateDirectory(annotateFolder);
             }
-            var canUpdatePath = Path.Combine(canUpdate, "Updater");
-            if (!Directory.Exists(canUpdatePath))
+            var updaterFolder = Path.Combine(annotateFolder, "Updater");
+            if (!Directory.Exists(updaterFolder))
             {
-                Directory.CreateDirectory(canUpdatePath);
+                Directory.CreateDirectory(updaterFolder);
             }
-            UpdateFolderPath = canUpdatePath;
+            UpdateFolderPath = updaterFolder;
         }
 
         public static string UpdateFolderPath { get; set; }
@@ -155,8 +155,8 @@ namespace UpdateLib.Updater
         {
             try
             {
-                WebClient httpClient = new WebClient();
-                return JsonConvert.DeserializeObject<AppVersion>(httpClient.DownloadString(Settings.Default.VersionUrl)).version;
+                WebClient webClient = new WebClient();
+                return JsonConvert.DeserializeObject<AppVersion>(webClient.DownloadString(Settings.Default.VersionUrl)).version;
             }
             catch (WebException e)
             {
