@@ -27,15 +27,15 @@ namespace WhiteboardControl
         /// Widens the stroke box so that the crop is at least minsize on each side where possible,
         /// with at least margin around it, clamped to the rendered canvas. Example: strokes 200 wide give
         /// (850-200)/2 = 325 on each side. A narrow but tall drawing also pads its height, because
-        /// widedifferent feeds heightdifferent.
+        /// tooNarrow feeds padBothWays.
         /// </summary>
         private Int32Rect RectWithMargin(int margin=50, int minsize=850)
         {
             Int32Rect r = new Int32Rect((int)_boundingRect.Left, (int)_boundingRect.Top, (int)_boundingRect.Width, (int)_boundingRect.Height);
-            bool widedifferent = r.Width < minsize;
-            bool heightdifferent = r.Height < minsize || widedifferent;
-            int xmargin = heightdifferent ? Math.Max((minsize - r.Width) / 2, margin) : margin;
-            int ymargin = heightdifferent ? Math.Max((minsize - r.Height) / 2, margin) : margin;
+            bool tooNarrow = r.Width < minsize;
+            bool padBothWays = r.Height < minsize || tooNarrow;
+            int xmargin = padBothWays ? Math.Max((minsize - r.Width) / 2, margin) : margin;
+            int ymargin = padBothWays ? Math.Max((minsize - r.Height) / 2, margin) : margin;
             r.X -= xmargin;
             if (r.X < 0) r.X = 0;
             r.Y -= ymargin;
@@ -81,14 +81,14 @@ namespace WhiteboardControl
         private RenderTargetBitmap RenderCanvas()
         {
             var c = _canvas;
-            var encoder = new RenderTargetBitmap(
+            var bitmap = new RenderTargetBitmap(
                 (int)c.RenderSize.Width, (int)c.RenderSize.Height, 96, 96, PixelFormats.Pbgra32);
             // The canvas is measured and arranged at its current size just before rendering, so
             // the bitmap reflects its current layout.
             c.Measure(c.RenderSize);
             c.Arrange(new Rect(c.RenderSize));
-            encoder.Render(c);
-            return encoder;
+            bitmap.Render(c);
+            return bitmap;
         }
     }
 }

@@ -179,8 +179,8 @@ namespace WhiteboardControl
             OnPenSizeSelected?.Invoke("1");
 
 
-            System.Drawing.Color bg1 = System.Drawing.ColorTranslator.FromHtml("#EEEEEE");
-            _backgroundBrush = new SolidColorBrush(Color.FromArgb(bg1.A, bg1.R, bg1.G, bg1.B));
+            System.Drawing.Color backgroundColor = System.Drawing.ColorTranslator.FromHtml("#EEEEEE");
+            _backgroundBrush = new SolidColorBrush(Color.FromArgb(backgroundColor.A, backgroundColor.R, backgroundColor.G, backgroundColor.B));
             Background = _backgroundBrush;
             // Pen is the initial tool, so zoom mode has a button to switch off even before any
             // tool is clicked.
@@ -197,9 +197,9 @@ namespace WhiteboardControl
 
         private void SetSizes()
         {
-            foreach (var butt in _buttons)
+            foreach (var button in _buttons)
             {
-                butt.SetSize(_buttonSizeW, _buttonSize);
+                button.SetSize(_buttonSizeW, _buttonSize);
             }
 
             int colorSize = _buttonSizeW;
@@ -505,9 +505,9 @@ namespace WhiteboardControl
         private int _buttonSizeW;
         public void DeselectAll()
         {
-            foreach (var butt in _buttons)
+            foreach (var button in _buttons)
             {
-                butt.IsOn = false;
+                button.IsOn = false;
             }
         }
 

@@ -255,7 +255,7 @@ namespace WhiteboardControl
 
         /// <summary>
         /// Returns null when there is no ink. The strokes are cloned so the export canvas never
-        /// shares the live collection. hc has no render transform, so the image does not depend on
+        /// shares the live collection. ExportCanvas has no render transform, so the image does not depend on
         /// the current pan or zoom.
         /// </summary>
         public BitmapImage GetCanvasAsImage()
@@ -263,16 +263,16 @@ namespace WhiteboardControl
             var strokes = Whiteboard.Strokes.Clone();
             if (strokes.Count == 0) return null;
 
-            hc.Background = Whiteboard.Background;
-            // hc is shown only while the converter runs and is collapsed again afterwards.
-            hc.Visibility = Visibility.Visible;
+            ExportCanvas.Background = Whiteboard.Background;
+            // ExportCanvas is shown only while the converter runs and is collapsed again afterwards.
+            ExportCanvas.Visibility = Visibility.Visible;
             CanvasContainer.InvalidateVisual();
-            hc.Strokes = strokes;
+            ExportCanvas.Strokes = strokes;
 
-            var l = new CanvasToImageConverter(hc);
-            var image = l.Convert();
+            var converter = new CanvasToImageConverter(ExportCanvas);
+            var image = converter.Convert();
            
-            hc.Visibility = Visibility.Collapsed;
+            ExportCanvas.Visibility = Visibility.Collapsed;
             
             return image;
         }
@@ -308,26 +308,26 @@ namespace WhiteboardControl
             if (bg == "bg1")
             {
                 Whiteboard.Background = FindResource("ImageBrushBg1") as ImageBrush;
-                hc.Background = FindResource("ImageBrushBg1") as ImageBrush;
+                ExportCanvas.Background = FindResource("ImageBrushBg1") as ImageBrush;
             }
 
             else
             if (bg == "bg2")
             {
                 Whiteboard.Background = FindResource("ImageBrushBg2") as ImageBrush;
-                hc.Background = FindResource("ImageBrushBg2") as ImageBrush;
+                ExportCanvas.Background = FindResource("ImageBrushBg2") as ImageBrush;
             }
             else
             if (bg == "bg3")
             {
                 Whiteboard.Background = FindResource("ImageBrushBg3") as ImageBrush;
-                hc.Background = FindResource("ImageBrushBg3") as ImageBrush;
+                ExportCanvas.Background = FindResource("ImageBrushBg3") as ImageBrush;
             }
             else
             if (bg == "bg4")
             {
                 Whiteboard.Background = FindResource("ImageBrushBg4") as ImageBrush;
-                hc.Background = FindResource("ImageBrushBg4") as ImageBrush;
+                ExportCanvas.Background = FindResource("ImageBrushBg4") as ImageBrush;
             }
 
            
@@ -428,7 +428,6 @@ namespace WhiteboardControl
             var inkBounds = (Whiteboard.TransformToVisual(CanvasContainer)
                                       .TransformBounds(new Rect(new Point(0, 0), Whiteboard.RenderSize)));
             var matrix = ((MatrixTransform)Whiteboard.RenderTransform).Matrix;
-            var inkCanvasStrokeBounds=new Rect(inkBounds.X+matrix.OffsetX, inkBounds.Y+matrix.OffsetY,  inkBounds.Width, inkBounds.Height);
             
 
             double moveX = 0;
@@ -512,7 +511,7 @@ namespace WhiteboardControl
             ZoomReset();
             DrawingManager.CurrentDrawingTool = DrawingTool.Pen;
             UpdatePenSettings();
-            hc.Visibility = Visibility.Hidden;
+            ExportCanvas.Visibility = Visibility.Hidden;
         }
 
         private void Whiteboard_OnPreviewMouseWheel(object sender, MouseWheelEventArgs e)
