@@ -218,9 +218,9 @@ namespace WhiteboardControl
                 // The origin arrives in container coordinates. It is mapped into the board's
                 // untransformed space and then through the current matrix, because ScaleAt appends
                 // the scale and so needs its centre in already-transformed coordinates.
-                var m1 = ((FrameworkElement)e.ManipulationContainer).TranslatePoint(e.ManipulationOrigin, Whiteboard);
-                var m2 = matrix.Transform(m1);
-                matrix.ScaleAt(manipulation.Scale.X, manipulation.Scale.Y, m2.X, m2.Y);
+                var origin = ((FrameworkElement)e.ManipulationContainer).TranslatePoint(e.ManipulationOrigin, Whiteboard);
+                var scaleCenter = matrix.Transform(origin);
+                matrix.ScaleAt(manipulation.Scale.X, manipulation.Scale.Y, scaleCenter.X, scaleCenter.Y);
                 matrix.Translate(e.DeltaManipulation.Translation.X, e.DeltaManipulation.Translation.Y);
                 ((MatrixTransform) element.RenderTransform).Matrix = matrix;
                 KeepInBounds(matrix);
@@ -255,8 +255,8 @@ namespace WhiteboardControl
 
         /// <summary>
         /// Returns null when there is no ink. The strokes are cloned so the export canvas never
-        /// shares the live collection. ExportCanvas has no render transform, so the image does not depend on
-        /// the current pan or zoom.
+        /// shares the live collection. ExportCanvas has no render transform, so the image does not
+        /// depend on the current pan or zoom.
         /// </summary>
         public BitmapImage GetCanvasAsImage()
         {
@@ -391,22 +391,22 @@ namespace WhiteboardControl
             Whiteboard.RenderTransform = new MatrixTransform();
             var matrix = ((MatrixTransform)Whiteboard.RenderTransform).Matrix;
 
-            var c = new Rect(0, 0, CanvasContainer.ActualWidth, CanvasContainer.ActualHeight);
-            var c1 = new Point(Whiteboard.Width / 2, Whiteboard.Height / 2);
-            var u = new Point(inkRect.Left + (inkRect.Width / 2), inkRect.Top + (inkRect.Height / 2));
+            var container = new Rect(0, 0, CanvasContainer.ActualWidth, CanvasContainer.ActualHeight);
+            var boardCenter = new Point(Whiteboard.Width / 2, Whiteboard.Height / 2);
+            var inkCenter = new Point(inkRect.Left + (inkRect.Width / 2), inkRect.Top + (inkRect.Height / 2));
 
             // ZoomReset installs a fresh MatrixTransform. The final matrix is written into that
             // one, not the one created just above.
             ZoomReset();
 
-            matrix.Translate(c1.X - u.X, c1.Y - u.Y);
+            matrix.Translate(boardCenter.X - inkCenter.X, boardCenter.Y - inkCenter.Y);
 
             
 
 
             // 90% of the best fit, never enlarged beyond 1 and never below minScale. For example,
             // 800x600 with ink of 400x200 gives min(2, 3) * 0.9 = 1.8, clamped to 1.
-            double scaleCoef = Math.Min(c.Width / inkRect.Width, c.Height/ inkRect.Height);
+            double scaleCoef = Math.Min(container.Width / inkRect.Width, container.Height/ inkRect.Height);
 
             scaleCoef = scaleCoef * 0.9;
             var conscaleCoef = Math.Max(minScale, Math.Min(1, scaleCoef));
@@ -414,10 +414,10 @@ namespace WhiteboardControl
 
             
             
-            matrix.Transform(u);
-            // Prepending scales about u in local space before the translation, so the ink centre
-            // still lands on the board centre.
-            matrix.ScaleAtPrepend(scale, scale, u.X, u.Y);
+            matrix.Transform(inkCenter);
+            // Prepending scales about inkCenter in local space before the translation, so the ink
+            // centre still lands on the board centre.
+            matrix.ScaleAtPrepend(scale, scale, inkCenter.X, inkCenter.Y);
 
             ((MatrixTransform)Whiteboard.RenderTransform).Matrix = matrix;
             
