@@ -292,11 +292,11 @@ namespace Annotate
             string pdfFile;
             using (var image = System.Drawing.Image.FromFile(path))
                pdfFile = PdfUploader.ImageToPdf(path, image);
-            var f = PdfUploader.UploadFile(pdfFile, this);
+            var upload = PdfUploader.UploadFile(pdfFile, this);
 
-            // Anything but "ok" counts as a failed upload. f.url is then appended to the fixed
+            // Anything but "ok" counts as a failed upload. upload.url is then appended to the fixed
             // host below, so it must begin with a path.
-            if (f.result != "ok")
+            if (upload.result != "ok")
             {
                MessageBox.Show(this, "Error uploading image. Please ensure you are connected to the internet.", "error", MessageBoxButton.OK,
                   MessageBoxImage.Error);
@@ -304,7 +304,7 @@ namespace Annotate
             }
 
             var dialog = new QrDialog {Owner = this};
-            var url = "https://qr.vendor.example" + f.url;
+            var url = "https://qr.vendor.example" + upload.url;
             var bitmapsource = PdfUploader.GenerateQrCode(url);
             dialog.LoadImage(bitmapsource);
             dialog.SetUrl(url);
