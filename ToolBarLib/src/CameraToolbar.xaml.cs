@@ -275,7 +275,6 @@ namespace ToolBarLib
             // The native handle exists only once the window is shown, which is why the style
             // change happens here and not in the constructor.
             WindowInteropHelper wndHelper = new WindowInteropHelper(this);
-            var ptr = wndHelper.Handle;
 
             User32.UnregisterTouchWindow(wndHelper.Handle);
 
@@ -287,7 +286,7 @@ namespace ToolBarLib
 
             SetWindowLong(wndHelper.Handle, (int)GetWindowLongFields.GWL_EXSTYLE, (IntPtr)exStyle);
 			
-            this.windowHandle = ptr;
+            this.windowHandle = wndHelper.Handle;
 
             deviceListener = new NativeWindowListener(_parentWindowHandle);
 
