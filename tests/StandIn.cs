@@ -13,9 +13,9 @@ namespace Tests
     {
         public const int Port = 5123;
 
-        public static StandInServer.Server Start(string version = "1.0.0")
+        public static StandInServer.Server Start(string version = "1.0.0", string storageDir = null)
         {
-            var server = new StandInServer.Server(Port, version, null, TempDir());
+            var server = new StandInServer.Server(Port, version, null, storageDir ?? TempDir());
             server.Start();
             return server;
         }

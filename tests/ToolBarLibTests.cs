@@ -40,9 +40,8 @@ namespace Tests
             var dir = StandIn.TempDir();
             var stored = Path.Combine(dir, "shot.png");
             File.WriteAllText(stored, "picture");
-            using (var server = new StandInServer.Server(StandIn.Port, "1.0.0", null, dir))
+            using (StandIn.Start(storageDir: dir))
             {
-                server.Start();
                 Assert.True(await FileUtility.DeleteFile("shot.png"));
             }
             Assert.False(File.Exists(stored));
